@@ -99,11 +99,11 @@ namespace CENotepad
         /// <summary>
         /// Folder for the save file; it is created on demand before each write.
         /// </summary>
-        private string p0 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\CE Notepad\\";
+        private string folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\CE Notepad\\";
         /// <summary>
         /// Keep this path inside the folder above, since only that folder is ever created.
         /// </summary>
-        private string p1 = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\CE Notepad\\N.txt";
+        private string file = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\CE Notepad\\N.txt";
 
         public Form1()
         {
@@ -144,13 +144,13 @@ namespace CENotepad
             // is.
             if (e.Control && e.KeyCode == Keys.S && !string.IsNullOrEmpty(T1.Text))
             {
-                if (!Directory.Exists(p0))
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(p0);
+                    Directory.CreateDirectory(folder);
                 }
                 // FileMode.Create replaces the whole file; Encoding.UTF8 writes a byte order mark
                 // first.
-                FileStream fs = new FileStream(p1, FileMode.Create, FileAccess.Write);
+                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
                 sw.Write(T1.Text);
                 sw.Flush();
@@ -186,11 +186,11 @@ namespace CENotepad
         {
             if (!string.IsNullOrEmpty(T1.Text))
             {
-                if (!Directory.Exists(p0))
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(p0);
+                    Directory.CreateDirectory(folder);
                 }
-                FileStream fs = new FileStream(p1, FileMode.Create, FileAccess.Write);
+                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
                 sw.Write(T1.Text);
                 sw.Flush();
@@ -206,11 +206,11 @@ namespace CENotepad
         {
             if (!string.IsNullOrEmpty(T1.Text))
             {
-                if (!Directory.Exists(p0))
+                if (!Directory.Exists(folder))
                 {
-                    Directory.CreateDirectory(p0);
+                    Directory.CreateDirectory(folder);
                 }
-                FileStream fs = new FileStream(p1, FileMode.Create, FileAccess.Write);
+                FileStream fs = new FileStream(file, FileMode.Create, FileAccess.Write);
                 StreamWriter sw = new StreamWriter(fs, Encoding.UTF8);
                 sw.Write(T1.Text);
                 sw.Flush();
