@@ -10,19 +10,19 @@ namespace CENotepad
         /// Index where the next search starts; it moves past each match and returns to zero when
         /// none is left.
         /// </summary>
-        private int g;
-        private int k;
+        private int start;
+        private int found;
         /// <summary>
         /// Matches found since the last wrap, shown as the owner's title.
         /// </summary>
-        private int t;
+        private int count;
 
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.Label LC;
         internal System.Windows.Forms.TextBox TF;
         internal System.Windows.Forms.TextBox TR;
 
-        private string s = "X";
+        private string closeText = "X";
 
         public Form2(Form1 f1)
         {
@@ -31,7 +31,7 @@ namespace CENotepad
 
         private void Form2_Load(object sender, EventArgs e)
         {
-            LC.Text = s;
+            LC.Text = closeText;
         }
 
         private void LC_Click(object sender, EventArgs e)
@@ -48,28 +48,28 @@ namespace CENotepad
                 {
                     // The text may have shrunk since the last search; IndexOf throws when the
                     // start is past the end.
-                    if (g > f1.T1.Text.Length)
+                    if (start > f1.T1.Text.Length)
                     {
-                        g = 0;
+                        start = 0;
                     }
                     // Enter ignores case; F3 below is the case-sensitive search.
-                    k = f1.T1.Text.IndexOf(TF.Text, g, StringComparison.InvariantCultureIgnoreCase);
-                    if (k == -1)
+                    found = f1.T1.Text.IndexOf(TF.Text, start, StringComparison.InvariantCultureIgnoreCase);
+                    if (found == -1)
                     {
-                        // No match after g: wrap to the start, and t becomes 0 after the increment
-                        // below.
-                        k = g = 0; t = -1;
+                        // No match after start: wrap to index 0, and count becomes 0 after the
+                        // increment below.
+                        found = start = 0; count = -1;
                     }
                     else
                     {
-                        f1.T1.Select(k, TF.Text.Length);
+                        f1.T1.Select(found, TF.Text.Length);
                         // Searching resumes after the whole match, so overlaps are skipped: "aa"
                         // in "aaaa" is found at 0 and 2 only.
-                        g = k + TF.Text.Length;
+                        start = found + TF.Text.Length;
                     }
-                    t++;
+                    count++;
                     f1.T1.ScrollToCaret();
-                    f1.Text = t.ToString(CultureInfo.InvariantCulture);
+                    f1.Text = count.ToString(CultureInfo.InvariantCulture);
                 }
             }
             if (!string.IsNullOrEmpty(TF.Text) && e.KeyCode == Keys.F3)
@@ -77,23 +77,23 @@ namespace CENotepad
                 Form1 f1 = (Form1)Owner;
                 if (!string.IsNullOrEmpty(f1.T1.Text))
                 {
-                    if (g > f1.T1.Text.Length)
+                    if (start > f1.T1.Text.Length)
                     {
-                        g = 0;
+                        start = 0;
                     }
-                    k = f1.T1.Text.IndexOf(TF.Text, g, StringComparison.InvariantCulture);
-                    if (k == -1)
+                    found = f1.T1.Text.IndexOf(TF.Text, start, StringComparison.InvariantCulture);
+                    if (found == -1)
                     {
-                        k = g = 0; t = -1;
+                        found = start = 0; count = -1;
                     }
                     else
                     {
-                        f1.T1.Select(k, TF.Text.Length);
-                        g = k + TF.Text.Length;
+                        f1.T1.Select(found, TF.Text.Length);
+                        start = found + TF.Text.Length;
                     }
-                    t++;
+                    count++;
                     f1.T1.ScrollToCaret();
-                    f1.Text = t.ToString(CultureInfo.InvariantCulture);
+                    f1.Text = count.ToString(CultureInfo.InvariantCulture);
                 }
             }
             // Pause replaces the current selection with the TR text, only when something is
@@ -104,9 +104,9 @@ namespace CENotepad
                 if (!string.IsNullOrEmpty(f1.T1.SelectedText))
                 {
                     f1.T1.SelectedText = TR.Text;
-                    if (g != 0)
+                    if (start != 0)
                     {
-                        g--;
+                        start--;
                     }
                 }
             }
