@@ -106,7 +106,7 @@ namespace CENotepad
                     f1.T1.SelectedText = TR.Text;
                     if (start != 0)
                     {
-                        start--;
+                        start = f1.T1.SelectionStart;
                     }
                 }
             }

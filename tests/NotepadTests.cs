@@ -244,13 +244,16 @@ namespace CENotepad.Tests
         [Fact]
         public void PauseReplacesSelection()
         {
-            Form2 f2 = OpenFindBar("one two");
+            Form2 f2 = OpenFindBar("one twotwo");
             f2.TF.Text = "two";
             f2.TR.Text = "2";
             Key(f2, Keys.Enter);
             Key(f2, Keys.Pause);
+            Assert.Equal("one 2two", f1.T1.Text);
 
-            Assert.Equal("one 2", f1.T1.Text);
+            Key(f2, Keys.Enter);
+            Assert.Equal(5, f1.T1.SelectionStart);
+            Assert.Equal("2", f1.Text);
         }
 
         [Fact]
